@@ -29,7 +29,7 @@ namespace DorraRo
 
         /// <summary>
         /// Selection is kept visible after focus leaves the tree, because the context-menu handler
-        /// acts on SelectedNode rather than on the node whose icon was clicked.
+        /// acts on SelectedNode, which a click on a node's icon sets to that node.
         /// </summary>
         public FeatureTreeView()
         {
@@ -205,6 +205,9 @@ namespace DorraRo
                         contextMenuFeatureState.Items[3].Visible = true;
                     }
                 }
+
+                // Меню действует на SelectedNode, поэтому выделяем узел, по иконке которого кликнули
+                SelectedNode = e.Node;
 
                 // Показываем контекстное меню
                 contextMenuFeatureState.Show(this, new Point(e.Node.Bounds.X - this.imageFeatureStates.ImageSize.Width - 3,

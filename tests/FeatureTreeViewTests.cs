@@ -198,6 +198,12 @@ namespace DorraRo.Tests
             Assert.AreSame(root, raised);
             Assert.IsFalse(tree.IsFeatureSelected(root));
             Assert.IsFalse(tree.IsFeatureSelected(leaf));
+
+            // Щелчок по иконке другого узла: действие относится к нему, а не к выделенному
+            ClickIcon(leaf);
+            Choose(menu, 0);
+            Assert.AreSame(leaf, raised);
+            Assert.IsTrue(tree.IsFeatureSelected(leaf));
         }
     }
 }
