@@ -176,14 +176,11 @@ namespace DorraRo
                 // элменте
                 if (!IsNodeHasChilds(e.Node))
                 {
-                    // Items are addressed by position: 0 installs the node alone, 1 installs it
-                    // with its children, 2 is the separator and 3 leaves the node out. Reordering
-                    // the items in InitializeComponent breaks these indices.
-                    contextMenuFeatureState.Items[1].Visible = false;
+                    menuFeatureSelectMult.Visible = false;
                 }
                 else
                 {
-                    contextMenuFeatureState.Items[1].Visible = true;
+                    menuFeatureSelectMult.Visible = true;
                 }
 
                 // Пункты меню "Выбрать" и "Удалить" становятся
@@ -196,13 +193,13 @@ namespace DorraRo
                     // that holds a required entry.
                     if (((FeatureInfo)e.Node.Tag).Required || IsChildRequired(e.Node))
                     {
-                        contextMenuFeatureState.Items[2].Visible = false;
-                        contextMenuFeatureState.Items[3].Visible = false;
+                        menuFeatureSeparator.Visible = false;
+                        menuFeatureDeselect.Visible = false;
                     }
                     else
                     {
-                        contextMenuFeatureState.Items[2].Visible = true;
-                        contextMenuFeatureState.Items[3].Visible = true;
+                        menuFeatureSeparator.Visible = true;
+                        menuFeatureDeselect.Visible = true;
                     }
                 }
 
