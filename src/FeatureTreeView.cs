@@ -251,7 +251,7 @@ namespace DorraRo
             // The action comes from the Tag of the clicked item ("0", "1" or "2"), not from its
             // position. The separator has no Tag, so Convert.ToInt32(null) gives 0; in practice a
             // separator cannot be clicked.
-            int nImgIndex = (int)SelectedNode.ImageIndex;
+            int nImgIndex = SelectedNode.ImageIndex;
 
             switch (nID)
             {
